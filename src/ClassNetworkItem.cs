@@ -1,0 +1,9 @@
+namespace Network
+{
+    internal class ClassNetworkItem
+    {
+        public string Title { get; set; }
+        public string ImagePath { get; set; }
+        public string Categorie { get; set; }
+    }
+}
