@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -44,6 +45,7 @@ namespace Network
                     this.WindowState = (WindowState)int.Parse(val);
                 }
             }
+            catch (FileNotFoundException) { }
             catch (Exception ex)
             {
                 MessageBox.Show($"Impossible de charger les paramètres.\n{ex.Message}", "", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -159,6 +161,12 @@ namespace Network
         public async Task ScannerLeReseau()
         {
             string base_ip = "192.168.1.";
+            var AdresseLocale = NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.GetIPProperties().GatewayAddresses.Count > 0)
+                .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                .FirstOrDefault(a => a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
+            if (AdresseLocale != null)
+                base_ip = AdresseLocale.Address.ToString().Substring(0, AdresseLocale.Address.ToString().LastIndexOf('.') + 1);
             var TasksList = new List<Task<string>>();
             var AppareilsMobiles = new List<string>();
             var AutresPeripheriques = new List<string>();
@@ -341,7 +349,9 @@ namespace Network
                 {
                     if ((await Ping.SendPingAsync(IP, 100)).Status == IPStatus.Success)
                     {
-                        var Donnees = System.Net.Dns.GetHostEntry(IP);
+                        System.Net.IPHostEntry Donnees;
+                        try { Donnees = await System.Net.Dns.GetHostEntryAsync(IP); }
+                        catch (System.Net.Sockets.SocketException) { return IP + "¶" + "¶" + IP; }
                         int PosPremierPoint = Donnees.HostName.IndexOf('.');
                         if (PosPremierPoint < 0)
                             return Donnees.HostName.Trim() + "¶" + "¶" + IP;
