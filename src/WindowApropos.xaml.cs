@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-namespace WpfApp1
+namespace Network
 { 
 	public partial class WindowApropos : Window
 	{
