@@ -176,17 +176,17 @@ namespace Network
             LabelEtat.Content = "Scan en cours...";
             LabelEtat.Visibility = Visibility.Visible;
 
-            // Phase 1 : Envoi parallèle des Pings
+            // Envoi parallèle des Pings
             for (int i = 1; i < 255; i++)
             {
                 string IpActuelle = base_ip + i;
                 TasksList.Add(TesterMachine(IpActuelle));
             }
 
-            // Phase 2 : Attendre la fin des pings
+            // Attendre la fin des pings
             string[] resultats = await Task.WhenAll(TasksList);
 
-            // Phase 3 : Balayage des résultats
+            // Balayage des résultats
             foreach (string res in resultats)
             {
                 if (!string.IsNullOrEmpty(res))
