@@ -60,11 +60,11 @@ namespace Network
         {
             WindowState w = this.WindowState;
 
-            if (w.ToString() != "Minimized")
+            if (w != WindowState.Minimized)
             {
                 var dict = new Dictionary<string, string> { ["WindowState"] = ((int)w).ToString() };
 
-                string json = System.Text.Json.JsonSerializer.Serialize(dict, ClassGlobals.Options);
+                string json = JsonSerializer.Serialize(dict, ClassGlobals.Options);
                 File.WriteAllText(ClassGlobals.FichierJSON, json);
             }
         }
@@ -101,7 +101,7 @@ namespace Network
 
         private void MenuItemAide_Click(object sender, RoutedEventArgs e)
         {
-            string Url = $"https://softwares.example/aide.php?ID=" + ClassUpdate.ID.ToString();
+            string Url = "https://softwares.example/aide.php?ID=" + ClassUpdate.ID.ToString();
 
             ProcessStartInfo psi = new ProcessStartInfo
             {
