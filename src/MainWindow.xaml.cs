@@ -191,31 +191,31 @@ namespace Network
             {
                 if (!string.IsNullOrEmpty(res))
                 {
-                    string[] dt = res.Trim().Split('¶');
-                    string Categorie = DetecterCategorie(dt[2], res);
-                    string Chaine = $"{dt[0]}.{dt[1]} ({dt[2]})";
+                    string[] Champs = res.Trim().Split('¶');
+                    string Categorie = DetecterCategorie(Champs[2], res);
+                    string Chaine = $"{Champs[0]}.{Champs[1]} ({Champs[2]})";
 
                     switch (Categorie)
                     {
                         case "Appareils mobiles":
                             AppareilsMobiles.Add(Chaine);
-                            AjouterElementAuPanneau(dt[0], dt[1], dt[2], "/Images/AppareilsMobiles.png", PanelAppareilsMobiles);
+                            AjouterElementAuPanneau(Champs[0], Champs[1], Champs[2], "/Images/AppareilsMobiles.png", PanelAppareilsMobiles);
                             break;
                         case "Autres périphériques":
                             AutresPeripheriques.Add(Chaine);
-                            AjouterElementAuPanneau(dt[0], dt[1], dt[2], "/Images/Autres.png", PanelAutresPeripheriques);
+                            AjouterElementAuPanneau(Champs[0], Champs[1], Champs[2], "/Images/Autres.png", PanelAutresPeripheriques);
                             break;
                         case "Imprimantes":
                             Imprimantes.Add(Chaine);
-                            AjouterElementAuPanneau(dt[0], dt[1], dt[2], "/Images/Imprimantes.png", PanelImprimantes);
+                            AjouterElementAuPanneau(Champs[0], Champs[1], Champs[2], "/Images/Imprimantes.png", PanelImprimantes);
                             break;
                         case "Infrastructure réseau":
                             InfrastructureReseau.Add(Chaine);
-                            AjouterElementAuPanneau(dt[0], dt[1], dt[2], "/Images/Infrastructures.png", PanelInfrastructures);
+                            AjouterElementAuPanneau(Champs[0], Champs[1], Champs[2], "/Images/Infrastructures.png", PanelInfrastructures);
                             break;
                         case "Ordinateurs":
                             Ordinateurs.Add(Chaine);
-                            AjouterElementAuPanneau(dt[0], dt[1], dt[2], "/Images/Ordinateurs.png", PanelOrdinateurs);
+                            AjouterElementAuPanneau(Champs[0], Champs[1], Champs[2], "/Images/Ordinateurs.png", PanelOrdinateurs);
                             break;
                     }
                 }
